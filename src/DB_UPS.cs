@@ -16,7 +16,7 @@ namespace i_KurierUPS
         /// </summary>
         public static Boolean PokazEtykiety(string sConStr, int id_przesylki)
         {
-            // Never set to true, so callers always get false whether or not the preview opened.
+            // True once the PDF was handed to the viewer.
             bool returnValue = false;
 
             try
@@ -29,6 +29,7 @@ namespace i_KurierUPS
                     // Each call writes a new temporary file that this method does not delete.
                     string sPlik = UtworzPdfZGIF(Lista_Etykiet, false);
                     PomocnePDF.PDF.Wyswietl(sPlik, Properties.Settings.Default.DomyslnaDrukarkaEtykiet);
+                    returnValue = true;
                 }
             }
             catch (Exception Exc)
@@ -125,7 +126,7 @@ namespace i_KurierUPS
         /// </summary>
         public static Boolean WydrukEtykiety(string sConStr, int id_przesylki)
         {
-            // Never set to true, so the result does not show whether printing worked.
+            // True once the PDF was handed to the printer.
             bool returnValue = false;
 
             try
@@ -136,6 +137,7 @@ namespace i_KurierUPS
                 {
                     string sPlik = UtworzPdfZGIF(Lista_Etykiet, false);
                     PomocnePDF.PDF.Drukuj(sPlik, Properties.Settings.Default.DomyslnaDrukarkaEtykiet);
+                    returnValue = true;
                 }
             }
             catch (Exception Exc)

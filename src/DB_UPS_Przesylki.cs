@@ -7,7 +7,7 @@ using Pomocne;
 
 namespace i_KurierUPS
 {
-    class DB_UPS_Przesylki
+    public class DB_UPS_Przesylki
     {
         public BindingSource DajPrzesylki(DateTime dataOd, DateTime dataDo, string sConStr)
         {

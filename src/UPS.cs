@@ -524,11 +524,9 @@ namespace i_KurierUPS
                             if (dr.Read())
                             {
                                 _Lp = int.Parse(dr["Lp"].ToString());
-                                // The Etykieta column is cast directly to string here, while Dodaj
-                                // writes it as binary. The cast throws unless the column comes
-                                // back as text, and that path ends in the catch with the reset
-                                // values.
-                                _Etykieta = (string)dr["Etykieta"];
+                                // Dodaj writes the label as binary; it is kept as the Base64 text
+                                // of its bytes.
+                                _Etykieta = Convert.ToBase64String((byte[])dr["Etykieta"]);
                                 _NrMonitorowania = (string)dr["NrMonitorowania"];
 
                                 bWynik = true;
