@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -80,7 +81,9 @@ namespace i_KurierUPS.Tests
         public void WydrukEtykiety_WysylaPdfNaDrukarkeZUstawien()
         {
             string sKatalog = NowyKatalog("LP_SPOOL_DIR");
-            Properties.Settings.Default.DomyslnaDrukarkaEtykiet = "Zebra";
+            // The host program sets the label printer in the library's user settings
+            ApplicationSettingsBase Ustawienia = (ApplicationSettingsBase)typeof(DB_UPS).Assembly.GetType("i_KurierUPS.Properties.Settings").GetProperty("Default").GetValue(null);
+            Ustawienia["DomyslnaDrukarkaEtykiet"] = "Zebra";
 
             Assert.True(DB_UPS.WydrukEtykiety(sConStr, PrzesylkaZEtykietami()));
             Assert.Equal(2, new PdfReader(Assert.Single(Directory.GetFiles(Path.Combine(sKatalog, "Zebra")))).NumberOfPages);
