@@ -14,7 +14,7 @@ namespace i_KurierUPS.Tests
     /// </summary>
     public class Baza : IDisposable
     {
-        public static readonly string Katalog = KatalogProjektu();
+        private static readonly string Katalog = KatalogProjektu();
         public readonly string sConStr;
         private Process Serwer;
         private string sPlikBazy = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
