@@ -299,7 +299,7 @@ namespace i_KurierUPS
         /// </summary>
         public static string DajKodKrajuDla(string sConStr, string sNazwa)
         {
-            // Empty when the name is not found, the value is NULL, or the query fails.
+            // Empty when the name is not found or the value is NULL; a failed query is passed on.
             string KodKraju = "";
 
             try
@@ -323,6 +323,7 @@ namespace i_KurierUPS
             }
             catch (Exception)
             {
+                throw;
             }
 
             return KodKraju;

@@ -593,8 +593,7 @@ namespace i_KurierUPS
         /// <summary>
         /// Builds the list of active countries only, sorted by id. Each item's text is the code, a
         /// dash and the name, and falls back to Opis when Nazwa is NULL. If Kod is NULL the whole
-        /// text is NULL and becomes an empty string. Unlike the other methods here, exceptions are
-        /// not caught.
+        /// text is NULL and becomes an empty string.
         /// </summary>
         public List<ListDef> ZwrocListeKrajow(string sConStr)
         {
@@ -621,8 +620,7 @@ namespace i_KurierUPS
         }
 
         /// <summary>
-        /// Inserts a country. Any failure is swallowed, so the caller cannot tell whether the row
-        /// was added.
+        /// Inserts a country. Any failure is passed on to the caller.
         /// </summary>
         public void DodajKraj(string sConStr, Kraj kraj)
         {
@@ -666,14 +664,16 @@ namespace i_KurierUPS
                 }
             }
             catch (Exception)
-            { }
+            {
+                throw;
+            }
             finally
             { }
         }
 
         /// <summary>
         /// Updates every editable column of the country with the given id. If no such id exists,
-        /// nothing changes and nothing is reported; errors are swallowed as in DodajKraj.
+        /// nothing changes and nothing is reported; errors are passed on as in DodajKraj.
         /// </summary>
         public void AktualizujKraj(string sConStr, Kraj kraj)
         {
@@ -721,7 +721,9 @@ namespace i_KurierUPS
                 }
             }
             catch (Exception)
-            { }
+            {
+                throw;
+            }
             finally
             { }
         }
