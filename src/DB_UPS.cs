@@ -204,7 +204,7 @@ namespace i_KurierUPS
             string sPlik;
 
             // A new GUID name per call keeps two previews from writing to the same file.
-            sPlik = sPlik = System.IO.Path.GetTempPath() + Guid.NewGuid().ToString() + ".pdf";
+            sPlik = System.IO.Path.GetTempPath() + Guid.NewGuid().ToString() + ".pdf";
 
             // The 288 x 144 size is replaced by landscape A4 on the next line before the document
             // opens.
