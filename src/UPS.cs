@@ -462,28 +462,28 @@ namespace i_KurierUPS
 
                         cmd.CommandText = "INSERT INTO [__UPS_Paczki](id_przesylki, Lp, Etykieta, NrMonitorowania) VALUES(@P1, @P2, @P3, @P4)";
 
-                        SqlParameter prm2 = new SqlParameter("@P1", SqlDbType.Int);
-                        prm2.Direction = ParameterDirection.Input;
-                        prm2.Value = _iIDPrzesylki;
-                        cmd.Parameters.Add(prm2);
+                        SqlParameter prm1 = new SqlParameter("@P1", SqlDbType.Int);
+                        prm1.Direction = ParameterDirection.Input;
+                        prm1.Value = _iIDPrzesylki;
+                        cmd.Parameters.Add(prm1);
 
-                        SqlParameter prm3 = new SqlParameter("@P2", SqlDbType.Int);
-                        prm3.Direction = ParameterDirection.Input;
-                        prm3.Value = iLp;
-                        cmd.Parameters.Add(prm3);
+                        SqlParameter prm2 = new SqlParameter("@P2", SqlDbType.Int);
+                        prm2.Direction = ParameterDirection.Input;
+                        prm2.Value = iLp;
+                        cmd.Parameters.Add(prm2);
 
                         // The label is stored as binary in an Image-typed parameter. A null array
                         // is sent as SQL NULL only if the parameter maps null to DBNull, so
                         // callers should pass a real array.
-                        SqlParameter prm4 = new SqlParameter("@P3", SqlDbType.Image);
-                        prm4.Direction = ParameterDirection.Input;
-                        prm4.Value = etykieta;
-                        cmd.Parameters.Add(prm4);
+                        SqlParameter prm3 = new SqlParameter("@P3", SqlDbType.Image);
+                        prm3.Direction = ParameterDirection.Input;
+                        prm3.Value = etykieta;
+                        cmd.Parameters.Add(prm3);
 
-                        SqlParameter prm5 = new SqlParameter("@P4", SqlDbType.NVarChar, 50);
-                        prm5.Direction = ParameterDirection.Input;
-                        prm5.Value = sNrMonitorowania;
-                        cmd.Parameters.Add(prm5);
+                        SqlParameter prm4 = new SqlParameter("@P4", SqlDbType.NVarChar, 50);
+                        prm4.Direction = ParameterDirection.Input;
+                        prm4.Value = sNrMonitorowania;
+                        cmd.Parameters.Add(prm4);
 
                         cmd.ExecuteNonQuery();
                         bWynik = true;
