@@ -584,8 +584,7 @@ namespace i_KurierUPS
         /// </summary>
         public System.Data.DataTable DajKraje(string sConStr)
         {
-            System.Data.DataTable dt = new System.Data.DataTable();
-            dt = Pomocne.Pomocne.Result("SELECT id_kraju, [Kod], [Opis], [Nazwa], [Aktywny] FROM [dbo].[__UPS_Kraje]", null, sConStr, false);
+            System.Data.DataTable dt = Pomocne.Pomocne.Result("SELECT id_kraju, [Kod], [Opis], [Nazwa], [Aktywny] FROM [dbo].[__UPS_Kraje]", null, sConStr, false);
             
             return dt;
         }
@@ -749,8 +748,7 @@ namespace i_KurierUPS
     {
         public System.Data.DataTable DajOpakowania(string sConStr)
         {
-            System.Data.DataTable dt = new System.Data.DataTable();
-            dt = Pomocne.Pomocne.Result("SELECT id, [Value] AS [Wartość], [Description] AS [Nazwa], [Active] AS [Aktywny] FROM [dbo].[__UPS_TypyOpakowania]", null, sConStr, false);
+            System.Data.DataTable dt = Pomocne.Pomocne.Result("SELECT id, [Value] AS [Wartość], [Description] AS [Nazwa], [Active] AS [Aktywny] FROM [dbo].[__UPS_TypyOpakowania]", null, sConStr, false);
             return dt;
         }
     }
@@ -762,8 +760,7 @@ namespace i_KurierUPS
     {
         public System.Data.DataTable DajUslugi(string sConStr)
         {
-            System.Data.DataTable dt = new System.Data.DataTable();
-            dt = Pomocne.Pomocne.Result("SELECT id, [Value] AS [Wartość], [Description] AS [Nazwa], [Active] AS [Aktywny] FROM [dbo].[__UPS_Uslugi]", null, sConStr, false);
+            System.Data.DataTable dt = Pomocne.Pomocne.Result("SELECT id, [Value] AS [Wartość], [Description] AS [Nazwa], [Active] AS [Aktywny] FROM [dbo].[__UPS_Uslugi]", null, sConStr, false);
             return dt;
         }
     }
