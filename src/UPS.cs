@@ -415,8 +415,6 @@ namespace i_KurierUPS
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message);
             }
-            finally
-            { }
             return bWynik;
         }
         #endregion
@@ -666,8 +664,6 @@ namespace i_KurierUPS
             {
                 throw;
             }
-            finally
-            { }
         }
 
         /// <summary>
@@ -723,8 +719,6 @@ namespace i_KurierUPS
             {
                 throw;
             }
-            finally
-            { }
         }
 
         /// <summary>
