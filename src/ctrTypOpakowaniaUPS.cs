@@ -12,8 +12,8 @@ namespace i_KurierUPS
 
         public void ZasilGrida(string sConStr)
         {
-            DB_UPS_Opakowania dtOpakowania = new DB_UPS_Opakowania();
-            this.radGridOpakowania.DataSource = dtOpakowania.DajOpakowania(sConStr);
+            DB_UPS_Opakowania Opakowania = new DB_UPS_Opakowania();
+            this.radGridOpakowania.DataSource = Opakowania.DajOpakowania(sConStr);
 
             // Must follow the DataSource assignment, because the "id" column exists only once the
             // grid is bound.
